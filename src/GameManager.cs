@@ -16,6 +16,7 @@ using System.Text;
 //the game experience
 public class GameManager : Photon.MonoBehaviour
 {
+    public enum State { Intro, Menu, PreLobby, GameSetup, LobbySkirmish, LobbyMayhem, None }
     static public GameManager.State GameState; 
 	static public int m_playerid; 
 	static public ConnectionDetails connectionDetails;
