@@ -532,7 +532,7 @@ public class GameManager : Photon.MonoBehaviour
 
             personalIdentifier = SystemInfo.deviceUniqueIdentifier;
 
-            QualitySettings.SetQualityLevel((int)opt_quality, false);
+            QualitySettings.SetQualityLevel((int)settings.opt_quality, false);
 		    
 		    firstEnemyIndex = -1;
 
