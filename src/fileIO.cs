@@ -145,6 +145,14 @@ public class fileIO {
 
 	public static void DeletePlaceable(string lname){
 
+		if (path == string.Empty) SetPath();
+		
+		string fullPath = path+"/Resources/Placeable/"+lname;
+		
+		if (!lname.Contains(".txt")) fullPath += ".txt";
+		
+		if (Exists(fullPath)) File.Delete(fullPath);
+
 	}
 	
 	public static FileInfo[] levelList;

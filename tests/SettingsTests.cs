@@ -3,9 +3,9 @@ using Xunit;
 
 public class SettingsTests : GameTest
 {
-    private static void Restart()
+    private static void LoadAgain()
     {
-        GameManager.settings = new Settings();
+        Restart();
         GameManager.LoadSettings();
     }
 
@@ -55,7 +55,7 @@ public class SettingsTests : GameTest
         GameManager.settings.opt_quality = (Quality)4;
         GameManager.SaveSettings();
 
-        Restart();
+        LoadAgain();
 
         Assert.Equal("ZED", GameManager.settings.opt_playername);
         Assert.Equal((1600, 900, 4), (Screen.width, Screen.height, QualitySettings.GetQualityLevel()));
@@ -83,14 +83,14 @@ public class SettingsTests : GameTest
         GameManager.settings.opt_resolutionWidth = 1920;
         GameManager.settings.opt_resolutionHeight = 600;
         GameManager.SaveSettings();
-        Restart();
+        LoadAgain();
         Assert.Equal((1, 4), (GameManager.settings.opt_numMayhemWaves, GameManager.settings.opt_numSkirmishWaves));
         Assert.Equal((1024, 640), (Screen.width, Screen.height));
 
         GameManager.settings.opt_teams = false;
         GameManager.settings.opt_numMayhemWaves = 9;
         GameManager.SaveSettings();
-        Restart();
+        LoadAgain();
         Assert.Equal(4, GameManager.settings.opt_numMayhemWaves);
     }
 
@@ -123,7 +123,7 @@ public class SettingsTests : GameTest
         Assert.False(GameManager.canSFX() || GameManager.canMUSIC());
         GameManager.SaveSettings();
 
-        Restart();
+        LoadAgain();
 
         Assert.False(GameManager.canSFX());
         Assert.False(GameManager.canMUSIC());

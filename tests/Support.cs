@@ -12,8 +12,14 @@ public abstract class GameTest
 {
     protected GameTest()
     {
-        Engine.Reset();
         PlayerPrefs.DeleteAll();
+        Restart();
+    }
+
+    /// <summary>A restart of the program: the prefs file stays, all else starts anew.</summary>
+    protected static void Restart()
+    {
+        Engine.Reset();
         PhotonServer.Reset();
         Application.targetFrameRate = -1;
         Application.platform = RuntimePlatform.LinuxPlayer;
