@@ -139,6 +139,7 @@ namespace UnityEngine
             GameObject.live.Clear();
             routines.Clear();
             Time.time = 0;
+            Time.deltaTime = 0;
             Time.timeScale = 1;
             lastFrame = clock.Elapsed.TotalSeconds;
             Application.loadedLevelName = null;
