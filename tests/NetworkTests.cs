@@ -39,7 +39,7 @@ public class NetworkTests : GameTest
     private static Room Listed(string name, string type)
     {
         Room room = new Room(name, new Hashtable { { "type", type }, { "numPlayers", "4" }, { "fillAI", "0" }, { "teams", "1" } });
-        room.players.Add(new PhotonPlayer(false, 1, "HOST|h1|FR|0|5|1"));
+        room.players.Add(new PhotonPlayer(1, "HOST|h1|FR|0|5|1"));
         PhotonServer.rooms.Add(room);
         return room;
     }
@@ -124,8 +124,8 @@ public class NetworkTests : GameTest
     public void Lobby_players_are_added_and_changed()
     {
         Host(PlayModes.Skirmish);
-        manager.photonView.RPC("AddPlayer", PhotonTargets.AllBuffered, new PhotonPlayer(false, 2, "ANN|a1|SE|9|42|2"));
-        manager.photonView.RPC("AddPlayer", PhotonTargets.AllBuffered, new PhotonPlayer(false, 3, "short"));
+        manager.photonView.RPC("AddPlayer", PhotonTargets.AllBuffered, new PhotonPlayer(2, "ANN|a1|SE|9|42|2"));
+        manager.photonView.RPC("AddPlayer", PhotonTargets.AllBuffered, new PhotonPlayer(3, "short"));
         Until(() => GameManager.preConnectionList.Count == 3);
 
         ConnectionDetails ann = GameManager.preConnectionList[1], anon = GameManager.preConnectionList[2];
@@ -145,7 +145,7 @@ public class NetworkTests : GameTest
     public void Players_leaving_the_mayhem_lobby_are_removed_and_arrivals_play_the_sound()
     {
         Host(PlayModes.Mayhem);
-        PhotonPlayer ann = new PhotonPlayer(false, 2, "ANN|a1|SE|0|4|0");
+        PhotonPlayer ann = new PhotonPlayer(2, "ANN|a1|SE|0|4|0");
         manager.photonView.RPC("AddPlayer", PhotonTargets.AllBuffered, ann);
         Until(() => GameManager.preConnectionList.Count == 2);
 

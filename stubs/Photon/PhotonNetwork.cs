@@ -29,13 +29,11 @@ public static class PhotonServer
 
 public class PhotonPlayer
 {
-    public readonly bool isLocal;
     public int ID;
     public string name;
 
-    public PhotonPlayer(bool isLocal, int actorID, string name)
+    public PhotonPlayer(int actorID, string name)
     {
-        this.isLocal = isLocal;
         ID = actorID;
         this.name = name;
     }
@@ -81,7 +79,7 @@ public static class PhotonNetwork
     public static ConnectionState connectionState = ConnectionState.Disconnected;
     public static PeerState connectionStateDetailed = PeerState.Disconnected;
     public static readonly NetworkingPeer networkingPeer = new NetworkingPeer();
-    public static readonly PhotonPlayer player = new PhotonPlayer(true, -1, string.Empty);
+    public static readonly PhotonPlayer player = new PhotonPlayer(-1, string.Empty);
     public static Room room;
 
     public static string playerName { get { return player.name; } set { player.name = value; } }

@@ -17,9 +17,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
             MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(x => x.Name == methodName && x.IsDefined(typeof(RPC), true));
             if (m == null) continue;
-            object result;
-            try { result = m.Invoke(c, parameters); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+            object result = Engine.Call(m, c, parameters);
             if (result is IEnumerator) c.StartCoroutine((IEnumerator)result);
             return;
         }

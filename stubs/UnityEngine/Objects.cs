@@ -53,9 +53,7 @@ namespace UnityEngine
             {
                 MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                     .FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == (value == null ? 0 : 1));
-                if (m == null) continue;
-                try { m.Invoke(c, value == null ? null : new[] { value }); }
-                catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+                if (m != null) Engine.Call(m, c, value == null ? null : new[] { value });
             }
         }
     }
@@ -131,6 +129,13 @@ namespace UnityEngine
             {
                 if (c.Due && !c.Step()) routines.Remove(c);
             }
+        }
+
+        /// <summary>Calls a script's method as the engine does: what it throws reaches the caller as is.</summary>
+        internal static object Call(MethodInfo method, object target, object[] args)
+        {
+            try { return method.Invoke(target, args); }
+            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
         }
 
         /// <summary>Drops every object and routine and restarts the clock, as a fresh start of the program.</summary>

@@ -63,13 +63,11 @@ namespace UnityEngine
     {
         public static int width = 1024;
         public static int height = 768;
-        public static bool fullScreen;
 
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0)
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
     }
 
@@ -120,7 +118,7 @@ namespace UnityEngine
         {
             string file = Path.Combine(Application.dataPath, "Resources", path + ".txt");
             if (systemTypeInstance != null && systemTypeInstance != typeof(TextAsset)) return null;
-            return System.IO.File.Exists(file) ? new TextAsset(System.IO.File.ReadAllText(file)) { name = Path.GetFileName(path) } : null;
+            return System.IO.File.Exists(file) ? new TextAsset(System.IO.File.ReadAllText(file)) : null;
         }
     }
 }
