@@ -86,6 +86,7 @@ public class WebTests : GameTest
     [Fact]
     public void No_answer_within_15_seconds_of_game_time_fails()
     {
+        Application.targetFrameRate = 60;
         Time.timeScale = 100;
         Connect(Serve(0, string.Empty));
         Assert.Equal(("Failed to connect", false), calls[0]);
