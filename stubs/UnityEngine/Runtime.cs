@@ -104,8 +104,8 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) { int v; return Prefs.ints.TryGetValue(key, out v) ? v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { string v; return Prefs.strings.TryGetValue(key, out v) ? v : defaultValue; }
         public static bool HasKey(string key) { return Prefs.ints.ContainsKey(key) || Prefs.strings.ContainsKey(key); }
-        public static void SetInt(string key, int value) { DeleteKey(key); Prefs.ints[key] = value; Save(); }
-        public static void SetString(string key, string value) { DeleteKey(key); Prefs.strings[key] = value; Save(); }
+        public static void SetInt(string key, int value) { Prefs.strings.Remove(key); Prefs.ints[key] = value; Save(); }
+        public static void SetString(string key, string value) { Prefs.ints.Remove(key); Prefs.strings[key] = value; Save(); }
         public static void DeleteKey(string key) { Prefs.ints.Remove(key); Prefs.strings.Remove(key); Save(); }
         public static void DeleteAll() { store = new Store(); Save(); }
         public static void Save() { System.IO.File.WriteAllText(File, JsonSerializer.Serialize(Prefs)); }
