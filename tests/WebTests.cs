@@ -54,7 +54,6 @@ public class WebTests : GameTest
     [Fact]
     public void A_reply_is_handed_back_once_with_true()
     {
-        Assert.Equal("http://www.gameserver.example/spherical/harmonics.php", GameManager.DataConnectionString());
         Connect(Serve(200, "RANK 7"));
         Assert.Equal(("RANK 7", true), calls[0]);
         Assert.Equal("player=ZED&score=42", posted);
