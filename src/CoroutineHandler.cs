@@ -24,7 +24,7 @@ public class CoroutineHandler : MonoBehaviour {
 	    // request with no error and none of the listed marker strings.
 	    if(!connection.isDone) callback("Failed to connect",false);
 	    else if (connection.error!=null) callback(connection.error,false);
-	    else if(connection.text.Contains("Not Found")||connection.text.Contains("FLYNN LIVES")||connection.text.Contains("Could not connect")) callback(connection.error,false);
+	    else if(connection.text.Contains("Not Found")||connection.text.Contains("FLYNN LIVES")||connection.text.Contains("Could not connect")) callback(connection.text,false);
 	    else callback(connection.text,true);
 	   }
 	  }

@@ -245,6 +245,7 @@ public class _NetworkManager:Photon.MonoBehaviour {
 			D.Log("Room exists, sorry!");
 			
 			PhotonNetwork.Disconnect();
+			GameManager.GameState = State.Menu;
 			
 		}	
 		
@@ -826,7 +827,7 @@ public class _NetworkManager:Photon.MonoBehaviour {
 				
 			}
 			
-			if (PhotonNetwork.player == player) {
+			if (PhotonNetwork.isMasterClient) {
 				
 				PhotonNetwork.RemoveAllBufferedMessages(player);
 				

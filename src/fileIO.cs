@@ -136,7 +136,7 @@ public class fileIO {
 		
 		if (file != null) {
 			
-			s = file.text;
+			s = Decrypt(file.text);
 			
 		}
 		

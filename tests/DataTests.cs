@@ -83,9 +83,8 @@ public class DataTests : GameTest
     {
         Assert.True(fileIO.SavePlaceable("Tower", "tower data"));
         fileIO.SavePlaceable("Wall.txt", "wall data");
-        string stored = fileIO.LoadPlaceable("Tower");
-        Assert.Equal("tower data", fileIO.Decrypt(stored));
-        Assert.Equal(File.ReadAllText(Application.dataPath + "/Resources/Placeable/Tower.txt"), stored);
+        Assert.Equal("tower data", fileIO.LoadPlaceable("Tower"));
+        Assert.Equal("tower data", fileIO.Decrypt(File.ReadAllText(Application.dataPath + "/Resources/Placeable/Tower.txt")));
 
         fileIO.DeletePlaceable("Tower");
         fileIO.DeletePlaceable("Wall.txt");

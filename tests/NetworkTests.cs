@@ -148,11 +148,14 @@ public class NetworkTests : GameTest
         PhotonPlayer ann = new PhotonPlayer(2, "ANN|a1|SE|0|4|0");
         manager.photonView.RPC("AddPlayer", PhotonTargets.AllBuffered, ann);
         Until(() => GameManager.preConnectionList.Count == 2);
+        PhotonNetwork.room.buffered.Add(new KeyValuePair<PhotonPlayer, string>(ann, "AddPlayer"));
 
         manager.SendMessage("OnPhotonPlayerConnected", ann);
         Assert.True(manager.audio.isPlaying);
         manager.SendMessage("OnPhotonPlayerDisconnected", ann);
         Assert.Equal(new[] { 0 }, GameManager.preConnectionList.Keys);
+        Assert.DoesNotContain(PhotonNetwork.room.buffered, b => b.Key == ann);
+        Assert.Contains(PhotonNetwork.room.buffered, b => b.Key == PhotonNetwork.player);
     }
 
     [Fact]

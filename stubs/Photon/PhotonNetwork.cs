@@ -57,6 +57,8 @@ public class Room : RoomInfo
     public bool open = true;
     public int maxPlayers;
     public readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
+    /// <summary>RPCs sent to AllBuffered, by sender and method, that the server keeps for later players.</summary>
+    public readonly List<KeyValuePair<PhotonPlayer, string>> buffered = new List<KeyValuePair<PhotonPlayer, string>>();
 
     public Room(string name, Hashtable customProperties) : base(name, customProperties) { }
 
@@ -154,8 +156,11 @@ public static class PhotonNetwork
     // Every message is delivered at once: there is no queue and no interest group to switch.
     public static void SetSendingEnabled(byte group, bool enabled) { }
 
-    // No RPC is kept for later players: the in-process server has no other clients.
-    public static void RemoveAllBufferedMessages(PhotonPlayer target) { }
+    /// <summary>Drops the room's buffered RPCs of that sender: the master client may drop anyone's, others only their own.</summary>
+    public static void RemoveAllBufferedMessages(PhotonPlayer target)
+    {
+        if (room != null && (isMasterClient || target == player)) room.buffered.RemoveAll(b => b.Key == target);
+    }
 
     private static void Enter(Room joined)
     {

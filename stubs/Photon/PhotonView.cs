@@ -2,6 +2,7 @@
 // [RPC] method of that name on the view's own object; one that returns IEnumerator runs as a
 // coroutine.
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -12,6 +13,8 @@ public class PhotonView : UnityEngine.MonoBehaviour
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
+        if (target == PhotonTargets.AllBuffered && PhotonNetwork.room != null)
+            PhotonNetwork.room.buffered.Add(new KeyValuePair<PhotonPlayer, string>(PhotonNetwork.player, methodName));
         foreach (UnityEngine.MonoBehaviour c in gameObject.GetComponents<UnityEngine.MonoBehaviour>())
         {
             MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
