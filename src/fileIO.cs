@@ -7,8 +7,8 @@ public class fileIO {
 	
 	// > CRAPPY OBFUSCATION TO STOP EASY CHEATING
 	
-	private static string k1 	= "1234567812345678";
-	private static string k2 	= "12345678123456781234567812345678";
+	private static string initVector 	= "1234567812345678";
+	private static string secretKey 	= "12345678123456781234567812345678";
 
 	private static string 	path	= string.Empty;
 	
@@ -76,8 +76,6 @@ public class fileIO {
 	
 	public static string LoadWaves(string lname, int spawnCount) {
 		
-		string s = string.Empty;
-
 		TextAsset file = null;
 		
 		if (GameManager.settings.opt_playMode == PlayModes.Mayhem) {
@@ -98,9 +96,7 @@ public class fileIO {
 			
 		}
 		
-		s = file.text;
-
-		return s;
+		return file.text;
 		
 	}
 	
@@ -173,13 +169,11 @@ public class fileIO {
 
 		if (data.Length < 1) return string.Empty;
 		
-		string ret		= string.Empty;
-		
 		Rijndael rijn	= Rijndael.Create();
 		rijn.Padding	= PaddingMode.PKCS7;
 		
-	    byte[] key 		= Encoding.ASCII.GetBytes(k2);
-	    byte[] iv 		= Encoding.ASCII.GetBytes(k1);
+	    byte[] key 		= Encoding.ASCII.GetBytes(secretKey);
+	    byte[] iv 		= Encoding.ASCII.GetBytes(initVector);
 		
 		byte[] clear 	= System.Text.Encoding.Unicode.GetBytes(data);
 		
@@ -194,9 +188,7 @@ public class fileIO {
 		ms = null;
 		cs = null;
 		
-		ret = System.Convert.ToBase64String(encrypted);
-		
-		return ret;
+		return System.Convert.ToBase64String(encrypted);
 		
 	}
 	
@@ -218,8 +210,8 @@ public class fileIO {
 			Rijndael rijn	= Rijndael.Create();
 			rijn.Padding	= PaddingMode.PKCS7;
 			
-		    byte[] key 		= Encoding.ASCII.GetBytes(k2);
-		    byte[] iv 		= Encoding.ASCII.GetBytes(k1);
+		    byte[] key 		= Encoding.ASCII.GetBytes(secretKey);
+		    byte[] iv 		= Encoding.ASCII.GetBytes(initVector);
 			
 			MemoryStream ms = new MemoryStream();
 			CryptoStream cs = new CryptoStream(ms, rijn.CreateDecryptor(key, iv), CryptoStreamMode.Write);
