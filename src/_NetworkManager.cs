@@ -282,7 +282,7 @@ public class _NetworkManager:Photon.MonoBehaviour {
 		
 		p = 0;
 		
-		while (p < 6) {
+		while (p < positionAllocations.Length) {
 			
 			int r = Random.Range(0, positionAllocations.Length);
 			while (positionAllocations[r] != 99) {
