@@ -215,9 +215,9 @@ public class GameManager : Photon.MonoBehaviour
         if (Application.platform == RuntimePlatform.IPhonePlayer) { return true; }
         if (Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.OSXEditor)
         {
-            string[] osSplit = SystemInfo.operatingSystem.Split(' ');
-            string[] osVersion = osSplit[osSplit.Length - 1].Split('.');
-            if ( Convert.ToInt32(osVersion[1])>= 7 || Convert.ToInt32(osVersion[0])>10) { return true; }
+            string[] winSplit = SystemInfo.operatingSystem.Split(' ');
+            string[] winVer = winSplit[winSplit.Length - 1].Split('.');
+            if ( Convert.ToInt32(winVer[1])>= 7 || Convert.ToInt32(winVer[0])>10) { return true; }
             else { return false; }
         }
 
